@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class AvatarState : MonoBehaviour
+{
+	public enum AvatarStateType
+	{
+		FLYING,
+		QUIZZING
+	}
+
+	public AvatarStateType state;
+}
