@@ -178,6 +178,7 @@ public static class Program
 				new Action[] { quizz.onAnswerAPressed, quizz.onAnswerBPressed, quizz.onAnswerCPressed }[int.Parse(words[1]) - 1]();
 				break;
 			case "turn":
+				OnScreen(capture.CapturePanel);
 				Transform figure = capture.Avatar.transform.GetComponentInChildren<SphereCollider>().transform;
 				capture.cam.transform.rotation = Quaternion.FromToRotation(Vector3.forward, figure.position - capture.cam.transform.position);
 				break;
@@ -185,6 +186,7 @@ public static class Program
 				Input.Press(new Vector3(Screen.width / 2f, Screen.height / 2f, 0));
 				break;
 			case "card":
+				OnScreen(((MemoryGameState)manager.memoryGameState).memoryPanel.transform);
 				manager.memoryGameState.GetComponentsInChildren<MemoryCard>(false).First(c => c.cardNumber == int.Parse(words[1])).onCardPressed();
 				break;
 			case "enter":

@@ -144,13 +144,23 @@ public class FifoThekTests
 		return "http://127.0.0.1:" + port + "/";
 	}
 
-	static Task<string> Receive(HttpListener listener) => Task.Run(async () =>
+	// A listener on this machine that takes one post and hands on its body.
+	static Task<string> Receive(string url)
 	{
-		HttpListenerContext context = await listener.GetContextAsync();
-		string body = new StreamReader(context.Request.InputStream).ReadToEnd();
-		context.Response.Close();
-		return body;
-	}).WaitAsync(TimeSpan.FromSeconds(10));
+		HttpListener listener = new HttpListener();
+		listener.Prefixes.Add(url);
+		listener.Start();
+		return Task.Run(async () =>
+		{
+			using (listener)
+			{
+				HttpListenerContext context = await listener.GetContextAsync();
+				string body = new StreamReader(context.Request.InputStream).ReadToEnd();
+				context.Response.Close();
+				return body;
+			}
+		}).WaitAsync(TimeSpan.FromSeconds(10));
+	}
 
 	// Nine Fifos saved; the tenth is won in play.
 	void WinTenthFifo(string url)
@@ -170,10 +180,7 @@ public class FifoThekTests
 	public async Task PrizeDrawPostsTheEntry()
 	{
 		string url = FreeURL();
-		using HttpListener listener = new HttpListener();
-		listener.Prefixes.Add(url);
-		listener.Start();
-		Task<string> received = Receive(listener);
+		Task<string> received = Receive(url);
 		WinTenthFifo(url);
 		Play("enter Anna Muster anna@example.org");
 		Assert.Equal("name=Muster&firstname=Anna&email=anna%40example.org&date=" + DateTime.Today.ToString("dd.MM.yyyy") + "&fifoCount=10", await received);
@@ -191,10 +198,7 @@ public class FifoThekTests
 		Assert.True(Saved().gewinnspielTried);
 		Assert.False(Saved().gewinnspielDone);
 
-		using HttpListener listener = new HttpListener();
-		listener.Prefixes.Add(url);
-		listener.Start();
-		Task<string> received = Receive(listener);
+		Task<string> received = Receive(url);
 		Start(url);
 		Play("wait 0.1");
 		Assert.Contains("firstname=Anna", await received);
