@@ -55,8 +55,9 @@ public static class Program
 
 	static Text Answer(Component panel, string name)
 	{
-		Make(name, panel).AddComponent<Image>();
-		return Add<Text>("Text", panel.transform.GetChild(panel.transform.childCount - 1));
+		GameObject button = Make(name, panel);
+		button.AddComponent<Image>();
+		return Add<Text>("Text", button.transform);
 	}
 
 	static GameObject Avatars(Component state)

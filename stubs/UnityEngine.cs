@@ -126,7 +126,7 @@ namespace UnityEngine
 		public Dictionary<string, string> headers => new Dictionary<string, string> { ["Content-Type"] = "application/x-www-form-urlencoded" };
 	}
 
-	// Posts the form when made; a coroutine that yields it goes on in the frame after.
+	// Posts the form when made, so the request is done when a coroutine that yields it goes on.
 	public class WWW
 	{
 		static HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
