@@ -93,6 +93,12 @@ public class FifoThekTests
 		Play("scan Target3", "wait 4");
 		Assert.Equal("Ihr Gerät unterstützt dieses Spiel leider nicht! Dafür fangen Sie die Figur sofort.", Capture.msg.text);
 		Assert.Equal(2, m.fifoThek.numCompleted);
+
+		// the marker is lost before the figure is caught
+		Play("wait 5.1", "lose Target3", "scan Target5", "lose Target5", "turn", "tap", "wait 4.1");
+		Assert.Equal(3, m.fifoThek.numCompleted);
+		Assert.True(Saved().targetStates[4]);
+		Assert.Equal("ParrotAvatar", m.bottomPanelCoin.coin.sprite.name);
 	}
 
 	[Fact]

@@ -276,12 +276,12 @@ public class FifoThekGameStateManager : GameStateManager
         {
 			bool showGewinnspielPanel = false;
 
-            if (targetInformations[currentTarget].completed == false)
+            if (targetInformations[id].completed == false)
             {
-                targetInformations[currentTarget].completed = state;
-				fifoThek.Completed(targetInformations[currentTarget].number, targetInformations[currentTarget].avatar);
-				hallenplan.Completed(targetInformations[currentTarget].number, targetInformations[currentTarget].avatar);
-				progress.targetStates[targetInformations[currentTarget].number -1] = true;
+                targetInformations[id].completed = state;
+				fifoThek.Completed(targetInformations[id].number, targetInformations[id].avatar);
+				hallenplan.Completed(targetInformations[id].number, targetInformations[id].avatar);
+				progress.targetStates[targetInformations[id].number -1] = true;
 
 				if(fifoThek.numCompleted == 10)
 				{
@@ -289,18 +289,18 @@ public class FifoThekGameStateManager : GameStateManager
 				}
             }
 
-			AnimateSuccessCoinsAndSwitchToDefault(showGewinnspielPanel);
+			AnimateSuccessCoinsAndSwitchToDefault(id, showGewinnspielPanel);
         }
 
 		if(initialized)
 			saveProgress();
     }
 
-	public void AnimateSuccessCoinsAndSwitchToDefault(bool showGewinnspiel = false)
+	public void AnimateSuccessCoinsAndSwitchToDefault(string id, bool showGewinnspiel = false)
 	{
 		Debug.Log("AnimateSuccessCoinsAndSwitchToDefault");
 
-		successTarget = targetInformations[currentTarget].avatar;
+		successTarget = targetInformations[id].avatar;
 
 		Invoke("ShowSuccessCoin", 0.1f);
 
