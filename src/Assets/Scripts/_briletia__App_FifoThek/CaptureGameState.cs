@@ -135,7 +135,7 @@ public class CaptureGameState : GameState
 		pos = Quaternion.AngleAxis(angle, Vector3.up) * camForward;
 		
 		Vector3 camPos = new Vector3(cam.transform.position.x, Random.Range(1.2f, 2.2f), cam.transform.position.z);
-		transform.position = camPos + (pos * Random.Range( 1.0f * (float) initialDistance , 1.5f * (float) initialDistance));
+		transform.position = camPos + (pos * Random.Range( 1.0f * initialDistance , 1.5f * initialDistance));
 		
 		RotateToLookAtCamera();
 	}
